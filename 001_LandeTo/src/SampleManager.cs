@@ -4,7 +4,7 @@ using System.Runtime.Remoting.Messaging;
 
 using LandeTo.Business;
 using LandeTo.Business.Collect;
-using DallaLio;
+using RMCommon;
 using System.Data.SQLite;
 
 namespace LandeTo

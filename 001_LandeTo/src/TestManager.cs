@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using LandeTo.Business;
 using LandeTo.Business.Collect;
-using DallaLio;
+using RMCommon;
 using System.Data.SQLite;
 
 namespace LandeTo

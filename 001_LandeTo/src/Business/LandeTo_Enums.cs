@@ -114,11 +114,11 @@ namespace LandeTo.Business
     public struct DeviceRunData
     {
         /** 當前試用運行秒數。 */
-        public int nCurProbationMilliSeconds;
+        public long nCurProbationMilliSeconds;
         /** 最後試用運行時間。 */
         public DateTime lastProbationDate;
         /** 當前離線秒數。 */
-        public int nCurOfflineMilliSeconds;
+        public long nCurOfflineMilliSeconds;
         /** 最後離線時間。 */
         public DateTime lastOfflineDate;
     }

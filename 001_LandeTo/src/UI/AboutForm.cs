@@ -159,14 +159,14 @@ namespace LandeTo.UI
                 AddNormalText(string.Format("脱机运行限制天数: {0}", drOptions.nMaxOfflineDays));
                 if (!CollectHelper.Instance.Connected)
                 {
-                    if (drData.nCurOfflineMilliSeconds >= drOptions.nMaxOfflineDays * 86400000)
+                    if (drData.nCurOfflineMilliSeconds >= drOptions.nMaxOfflineDays * 86400000L)
                     {
                         AddErrorText(String.Format("脱机运行到期: {0}", drData.nCurOfflineMilliSeconds));
                     }
                     else
                     {
                         AddWarningText(String.Format("脱机运行剩余天数: {0}",
-                            (drOptions.nMaxOfflineDays * 86400000 - drData.nCurOfflineMilliSeconds) / 24 / 60 / 60 / 1000));
+                            (drOptions.nMaxOfflineDays * 86400000L - drData.nCurOfflineMilliSeconds) / 24 / 60 / 60 / 1000));
                     }
                 }
             }
@@ -187,14 +187,14 @@ namespace LandeTo.UI
                     // 显示试用期
                     if (-1 != drOptions.nMaxProbationDays)
                     {
-                        if (drData.nCurProbationMilliSeconds >= drOptions.nMaxProbationDays * 86400000)
+                        if (drData.nCurProbationMilliSeconds >= drOptions.nMaxProbationDays * 86400000L)
                         {
                             AddErrorText(String.Format("试用到期: {0}", drData.nCurProbationMilliSeconds));
                         }
                         else
                         {
                             AddWarningText(String.Format("试用剩余天数: {0}", 
-                                (drOptions.nMaxProbationDays * 86400000 - drData.nCurProbationMilliSeconds) / 24 / 60 / 60 / 1000));
+                                (drOptions.nMaxProbationDays * 86400000L - drData.nCurProbationMilliSeconds) / 24 / 60 / 60 / 1000));
                         }
                     }
                     else

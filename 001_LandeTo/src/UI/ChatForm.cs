@@ -222,22 +222,22 @@ namespace LandeTo.UI
         {
             if ((this.userID == 0) || string.IsNullOrEmpty(this.userName))
             {
-                System.Windows.MessageBox.Show("用户信息错误！");
+                MessageBox.Show("用户信息错误！");
                 return false;
             }
             if (string.IsNullOrEmpty(CollectHelper.Instance.ProductInfo.strDeviceID))
             {
-                System.Windows.MessageBox.Show("仪器ID信息错误！");
+                MessageBox.Show("仪器ID信息错误！");
                 return false;
             }
             if (!CollectHelper.Instance.Active)
             {
-                System.Windows.MessageBox.Show("请先启动数据采集接口！");
+                MessageBox.Show("请先启动数据采集接口！");
                 return false;
             }
             if (!CollectHelper.Instance.Connected)
             {
-                System.Windows.MessageBox.Show("请检查网络连接是否正常！");
+                MessageBox.Show("请检查网络连接是否正常！");
                 return false;
             }
             return true;
@@ -293,13 +293,13 @@ namespace LandeTo.UI
         {
             if (!File.Exists(this.tbSendFile.Text))
             {
-                System.Windows.MessageBox.Show("请检查文件路径是否正确！");
+                MessageBox.Show("请检查文件路径是否正确！");
                 this.tbSendFile.Focus();
                 return false;
             }
             if (!CollectHelper.Instance.CltManager.Busin.SendChatFile(this.tbSendFile.Text, this.userID))
             {
-                System.Windows.MessageBox.Show("发送失败！");
+                MessageBox.Show("发送失败！");
                 return false;
             }
             this.tbSendFile.Clear();
@@ -315,13 +315,13 @@ namespace LandeTo.UI
             string content = this.tbSendText.Text;
             if (content.Length == 0)
             {
-                System.Windows.MessageBox.Show("请输入内容！");
+                MessageBox.Show("请输入内容！");
                 this.tbSendText.Focus();
                 return false;
             }
             if (!CollectHelper.Instance.CltManager.Busin.SendChat(content, this.userID))
             {
-                System.Windows.MessageBox.Show("发送失败！");
+                MessageBox.Show("发送失败！");
                 return false;
             }
             this.helper.AddSendMsg(0, content);

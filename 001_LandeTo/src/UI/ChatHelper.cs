@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using LandeTo.Business;
 using LandeTo.Business.Collect;
-using LandeTo.Configuration;
 using RMCommon;
 
 namespace LandeTo.UI
@@ -127,7 +126,7 @@ namespace LandeTo.UI
             {
                 // Reached when there is no <...> pair in the right order, as for links shown
                 // without the wrapper. The message box quotes the whole link text.
-                System.Windows.MessageBox.Show(string.Format("文件 “{0}” 不存在，请检查！", ec.LinkText));
+                MessageBox.Show(string.Format("文件 “{0}” 不存在，请检查！", ec.LinkText));
             }
         }
 

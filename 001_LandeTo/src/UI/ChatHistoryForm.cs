@@ -13,7 +13,6 @@ using System.Windows.Forms;
 
 using LandeTo.Business;
 using LandeTo.Business.Collect;
-using LandeTo.Configuration;
 using RMCommon;
 
 namespace LandeTo.UI

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using LandeTo.Logs;
 using LandeTo.Business;
 using LandeTo.Business.Collect;
 

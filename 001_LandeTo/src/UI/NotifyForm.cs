@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using LandeTo.Logs;
 using LandeTo.Business;
 using LandeTo.Business.Collect;
 using System.IO;

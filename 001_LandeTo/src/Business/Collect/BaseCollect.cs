@@ -21,6 +21,7 @@ namespace LandeTo.Business.Collect
         /// </summary>
         /// <param name="msg"></param>
         void ProcessMsg(AccessMessage msg);
+        bool Upload(int nID, int nDataType, int nDataRecNo);
     }
     /// <summary>
     /// 基本数据采集类

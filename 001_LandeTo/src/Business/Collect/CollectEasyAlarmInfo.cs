@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SQLite;
 using RMCommon;
-using WIFISocket;
 
 namespace LandeTo.Business.Collect
 {

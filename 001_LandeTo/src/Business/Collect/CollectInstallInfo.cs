@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.Common;
 using System.Data.SQLite;
 using RMCommon;
-using WIFISocket;
 
 namespace LandeTo.Business.Collect
 {

@@ -134,7 +134,7 @@ namespace LandeTo.Business.Collect
             down.nSerial = GetLastNotifySerial();   //--最后一个通知消息的序列号
             down.nLanguage = CultureInfo.InstalledUICulture.LCID;   //获取本台分析仪当前语言
             byte[] reqBytes = CommonFunc.StructToBytes((Object)down);
-            CollectHelper.Instance.CltManager.Communicate.SendData((int)TransMessageType.READ_NOTIFY_REQ, reqBytes, reqBytes.Length);
+            CollectHelper.Instance.CltManager.Communicate.SendData((int)BusinCommand.cmdDownloadNotify, reqBytes, reqBytes.Length);
         }
 
         private bool IsValidNotify(NotifyInfo data)

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SQLite;
 using RMCommon;
-using WIFISocket;
 
 namespace LandeTo.Business.Collect
 {
