@@ -154,6 +154,7 @@ namespace LandeTo
 
                 lock (testLock)
                 {
+                    testValues.Clear();
                     modified = false;
                 }
             }

@@ -83,7 +83,7 @@ class Program
             case "sample": c.AddSample(new CollSampleInfo { strSampleKey = a[1], nTestType = Convert.ToInt32(a[2]), nSaveDate = Now("0") }); return null;
             case "unsample": c.DecSample(new CollSampleInfo { strSampleKey = a[1], nTestType = Convert.ToInt32(a[2]), nSaveDate = Now("0") }); return null;
             case "test": c.IncTest(new DeviceTestInfo { strReagentName = a[1], strReagentType = a[2], nTestCount = Convert.ToInt32(a[3]), nSaveDate = Now("0") }); return null;
-            case "reg": return c.ExecuteReg(new DeviceInstallInfo { strCompanyName = a[1], strPhoneCardNo = a[2], strRemark = text });
+            case "reg": return c.ExecuteReg(new DeviceInstallInfo { strCompanyName = a[1], strPhoneCardNo = a[2], strRemark = a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : "" });
             case "regform": c.ShowRegistryForm(); return null;
             case "state": return string.Format("active {0} connected {1} registered {2} run {3} test {4}", c.Active, c.Connected, c.Registered, c.IsRunEnabled, c.IsTestEnabled);
             case "quit": Application.Exit(); return null;

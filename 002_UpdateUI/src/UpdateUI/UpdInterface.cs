@@ -163,7 +163,7 @@ namespace UpdateUI
                 //没有发现当前用户是否已经升级过一遍，不允许更新
                 return false;
             }
-            RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Upgraded", ref result_sp);
+            RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Power", ref result_sp);
             int iSp = -1;
 
             if (int.TryParse(result_sp, out iSp))

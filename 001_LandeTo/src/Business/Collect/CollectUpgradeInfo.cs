@@ -80,6 +80,7 @@ namespace LandeTo.Business.Collect
 
                 // Check if Already exists upgrade package.
                 string strUpgradePath = Path.Combine(CommonFunc.GetModulePath(), "Upgrade");
+                Directory.CreateDirectory(strUpgradePath);
                 string fileFilter = string.Format("{0}_{1}_v{2}_*.zip", CollectHelper.Instance.ProductInfo.nProductType, CollectHelper.Instance.ProductInfo.nProductModel, upgradeData.dui.strVersion);
                 string[] upgradeFiles = Directory.GetFiles(strUpgradePath, fileFilter);
                 if (upgradeFiles.Length > 0)
@@ -130,7 +131,7 @@ namespace LandeTo.Business.Collect
 
                 // Execute upgrade performing
                 int result = upd_Service.SetUpgradePackageInfor(upgradeData.dui.strVersion, upgradeData.strLocalFile, (int)upgradeData.dui.nMode);
-                if (1 != result)
+                if (0 != result)
                 {
                     CollectHelper.Instance.WriteLog("Execute upgrade failed.");
                     return false;

@@ -101,7 +101,7 @@ namespace Upgrader.Classes
             sSubKeys = valbebex.GetSubKeyNames();
             foreach (string tempKeyName in sSubKeys)
             {
-                if (tempKeyName == aim_Name)
+                if (string.Equals(tempKeyName, aim_Name, StringComparison.OrdinalIgnoreCase))
                 {
                     software.Close();
                     return true;
