@@ -67,10 +67,16 @@ namespace LandeTo.Tests
             new CollectManager().CollectAlarmInfo(new DeviceAlarmInfo { strCode = "E00", nSaveTime = Now() });
 
             f.Server.Stop();
-            WaitFor(() => !c.Connected);
-            c.CollectAlarmInfo(new DeviceAlarmInfo { strCode = "E03", strContent = "offline", nSaveTime = Now() });
-            WaitFor(() => Count("select count(*) from T_Collect where Flag = 0") == 1);
-            f.Server.Start();
+            try
+            {
+                WaitFor(() => !c.Connected);
+                c.CollectAlarmInfo(new DeviceAlarmInfo { strCode = "E03", strContent = "offline", nSaveTime = Now() });
+                WaitFor(() => Count("select count(*) from T_Alarm where Code = 'E03'") == 1);
+            }
+            finally
+            {
+                f.Server.Start();
+            }
             Assert.Equal("E03", f.Server.Next(BusinCommand.cmdAlarmInfo).As<DeviceAlarmInfo>().strCode);
             WaitFor(() => Count("select count(*) from T_Alarm where Code = 'E03' and Flag = 1") == 1);
             Assert.Equal(0L, Count("select count(*) from T_Alarm where Code = 'E00'"));

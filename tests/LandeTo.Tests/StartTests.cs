@@ -34,8 +34,14 @@ namespace LandeTo.Tests
         {
             WaitFor(() => TrayText() == "远程管理系统 - 已连接");
             f.Server.Stop();
-            WaitFor(() => TrayText() == "远程管理系统 - 未连接");
-            f.Server.Start();
+            try
+            {
+                WaitFor(() => TrayText() == "远程管理系统 - 未连接");
+            }
+            finally
+            {
+                f.Server.Start();
+            }
             ProductInfo login = f.Server.Next((int)ClientCommunicate.LinkCommand.lnkLogin).As<ProductInfo>();
             Assert.Equal("DEV-0001", login.strDeviceID);
             Assert.Equal(1, login.nProductType);
