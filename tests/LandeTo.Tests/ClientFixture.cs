@@ -23,6 +23,16 @@ namespace LandeTo.Tests
         private CollectNotifyCallback callback;
 
         public static string ModulePath { get { return CommonFunc.GetModulePath(); } }
+        public static int FtpPort = FreePort();
+
+        public static int FreePort()
+        {
+            System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
 
         public ClientFixture()
         {
@@ -35,6 +45,7 @@ namespace LandeTo.Tests
             data.Options.nRemotePort = Server.Port;
             data.nUploadInterval = 300;
             data.nCollectInterval = 1000;
+            data.Options.strFtpUploadUrl = data.Options.strFtpDownloadUrl = string.Format("ftp://127.0.0.1:{0}/", FtpPort);
             config.Save(data);
 
             CollectHelper.Instance.ProductInfo = new ProductInfo { nProductType = 1, nProductModel = 1, strDeviceID = "DEV-0001" };
@@ -91,5 +102,54 @@ namespace LandeTo.Tests
     [CollectionDefinition("client")]
     public class ClientCollection : ICollectionFixture<ClientFixture>
     {
+    }
+}
+
+namespace LandeTo.Tests
+{
+    /// <summary>
+    /// Answers every message box that opens while it lives, on whatever thread it runs, and keeps
+    /// the messages it answered.
+    /// </summary>
+    public class MessageBoxAnswerer : IDisposable
+    {
+        public List<string> Messages = new List<string>();
+        private volatile bool stop;
+        private Thread thread;
+
+        public MessageBoxAnswerer(DialogResult answer)
+        {
+            thread = new Thread(() =>
+            {
+                List<Form> seen = new List<Form>();
+                while (!stop)
+                {
+                    try
+                    {
+                        foreach (Form form in Application.OpenForms)
+                        {
+                            if (form.GetType().Name != "MessageBoxForm" || seen.Contains(form))
+                                continue;
+                            seen.Add(form);
+                            lock (Messages)
+                                Messages.Add(StartTests.Field<string>(form, "msgbox_text"));
+                            form.BeginInvoke(new Action(() => form.DialogResult = answer));
+                        }
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+                    Thread.Sleep(50);
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public void Dispose()
+        {
+            stop = true;
+            thread.Join();
+        }
     }
 }

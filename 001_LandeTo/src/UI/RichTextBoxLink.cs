@@ -14,7 +14,7 @@ namespace System.Windows.Forms
         // 把选中的文字设为链接（下划线、蓝色）或取消链接
         public void SetSelectionLink(bool link)
         {
-            int start = SelectionStart, length = SelectionLength;
+            int start = SelectionStart, length = Math.Min(SelectionLength, TextLength - SelectionStart);
             links.RemoveAll(l => l.Key < start + length && start < l.Key + l.Value);
             if (link && length > 0)
             {
