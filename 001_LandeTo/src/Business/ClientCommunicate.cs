@@ -34,6 +34,7 @@ namespace LandeTo.Business
         private object sendLock = new object();
         private int lastSendTick;
         private int fileSerial;
+        private string lastError;
 
         public event OnConnectedCallback OnConnectedEvent;
         public event OnDisconnectedCallback OnDisconnectedEvent;
@@ -85,6 +86,7 @@ namespace LandeTo.Business
                     client = new TcpClient();
                     client.Connect(options.strRemoteAddress, options.nRemotePort);
                     stream = client.GetStream();
+                    lastError = null;
                     byte[] data = CommonFunc.StructToBytes(product);
                     SendData((int)LinkCommand.lnkLogin, data, data.Length);
                     DoTraceLog(string.Format("Connected to {0}:{1}.", options.strRemoteAddress, options.nRemotePort));
@@ -95,8 +97,10 @@ namespace LandeTo.Business
                 }
                 catch (Exception e)
                 {
-                    if (active)
+                    // 重连失败的原因只在变化时记录
+                    if (active && e.Message != lastError)
                         DoTraceLog(string.Format("ClientCommunicate: {0}", e.Message));
+                    lastError = e.Message;
                 }
                 client.Close();
                 if (stream != null)

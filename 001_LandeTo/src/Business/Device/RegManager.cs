@@ -48,6 +48,12 @@ namespace LandeTo.Business.Device
             }
         }
 
+        // 创建时就载入，托盘图标在启动前即可显示登记状态
+        public RegManager()
+        {
+            Initialize();
+        }
+
         // 载入保存的状态，产品信息保留分析仪软件设置的
         public bool Initialize()
         {
