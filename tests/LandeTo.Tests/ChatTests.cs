@@ -48,6 +48,12 @@ namespace LandeTo.Tests
             users.Close();
 
             ChatForm chat = FormHelper.GetChatForm(7);
+            using (MessageBoxAnswerer answerer = new MessageBoxAnswerer(DialogResult.OK))
+            {
+                StartTests.Field<TextBox>(chat, "tbSendFile").Text = "/no/such/file";
+                Assert.False(chat.SendText() || chat.SendFile());
+                Assert.Equal(new[] { "请输入内容！", "请检查文件路径是否正确！" }, answerer.Messages);
+            }
             StartTests.Field<TextBox>(chat, "tbSendText").Text = "hello";
             Assert.True(chat.SendText());
             ChatInfo sent = f.Server.Next(BusinCommand.cmdChat).As<ChatInfo>();

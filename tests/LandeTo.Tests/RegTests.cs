@@ -43,7 +43,16 @@ namespace LandeTo.Tests
         public void RegistrationIsUploadedAndKept()
         {
             Assert.Contains("仪器未登记", AboutText());
-            Assert.True(c.ExecuteReg(new DeviceInstallInfo { strCompanyName = "Lab One", strPhoneCardNo = "13800000000" }));
+            using (MessageBoxAnswerer answerer = new MessageBoxAnswerer(DialogResult.OK))
+            using (RegistryForm form = new RegistryForm())
+            {
+                form.Show();
+                Assert.Equal("DEV-0001", StartTests.Field<TextBox>(form, "tbDeviceID").Text);
+                StartTests.Field<TextBox>(form, "tbCompanyName").Text = "Lab One";
+                StartTests.Field<TextBox>(form, "tbPhoneCardNo").Text = "13800000000";
+                StartTests.Field<Button>(form, "btnOK").PerformClick();
+                Assert.Equal(new[] { "登记成功！" }, answerer.Messages);
+            }
 
             DeviceInstallInfo sent = f.Server.Next(BusinCommand.cmdInstallInfo).As<DeviceInstallInfo>();
             Assert.Equal("Lab One", sent.strCompanyName);
