@@ -93,10 +93,9 @@ namespace LandeTo.Tests
             File.WriteAllText(Path.Combine(root, "remote.txt"), "from alice");
             string upload = Path.Combine(ModulePath, "report.txt");
             File.WriteAllText(upload, "report");
-            Process ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3", string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d \"{1}\"", FtpPort, root)) { UseShellExecute = false });
+            Process ftp = StartServer(string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d \"{1}\"", FtpPort, root), FtpPort);
             try
             {
-                System.Threading.Thread.Sleep(1500);
                 ChatForm chat = FormHelper.GetChatForm(7);
                 ChatFileForm files = FormHelper.GetChatFileForm(7);
                 int rows = 0;

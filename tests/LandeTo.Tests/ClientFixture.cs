@@ -81,6 +81,25 @@ namespace LandeTo.Tests
             }
         }
 
+        // Starts a server program of this machine and waits until it listens on the port
+        public static System.Diagnostics.Process StartServer(string arguments, int port)
+        {
+            System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false });
+            WaitFor(() =>
+            {
+                try
+                {
+                    new System.Net.Sockets.TcpClient("127.0.0.1", port).Close();
+                    return true;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    return false;
+                }
+            }, 30000, "a server on port " + port);
+            return process;
+        }
+
         public static object Scalar(string sql)
         {
             using (SQLiteConnection conn = CollectHelper.Instance.CltManager.Access.GetConnection())

@@ -57,10 +57,9 @@ namespace LandeTo.Tests
             Directory.CreateDirectory(www);
             File.WriteAllText(Path.Combine(www, "pkg.zip"), "package");
             int port = FreePort();
-            Process http = Process.Start(new ProcessStartInfo("/usr/bin/python3", string.Format("-m http.server --bind 127.0.0.1 {0} --directory \"{1}\"", port, www)) { UseShellExecute = false });
+            Process http = StartServer(string.Format("-m http.server --bind 127.0.0.1 {0} --directory \"{1}\"", port, www), port);
             try
             {
-                System.Threading.Thread.Sleep(1500);
                 using (MessageBoxAnswerer yes = new MessageBoxAnswerer(DialogResult.Yes))
                 {
                     Offer("1.2.0.0", string.Format("http://127.0.0.1:{0}/pkg.zip", port), 0);
