@@ -24,12 +24,12 @@ namespace LandeTo.Tests
 
         public static void CallMain(string method)
         {
-            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c_main, null);
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Main, null);
         }
 
-        private static MainForm c_main { get { return CollectHelper.Instance.FrmMain; } }
+        private static MainForm Main { get { return CollectHelper.Instance.FrmMain; } }
 
-        public static bool Flashing { get { return StartTests.Field<bool>(c_main, "animateActive"); } }
+        public static bool Flashing { get { return StartTests.Field<bool>(Main, "animateActive"); } }
 
         // Answers the client's download requests from the notices kept here, as the server does
         private void AnswerDownloads(List<NotifyInfo> notices)
@@ -60,9 +60,9 @@ namespace LandeTo.Tests
             Publish(notices, "Second notice");
             WaitFor(() => Flashing);
             CallMain("NotiryUpdateAnimate");
-            int tag = (int)StartTests.Field<NotifyIcon>(c_main, "notifyIcon1").Tag;
+            int tag = (int)StartTests.Field<NotifyIcon>(Main, "notifyIcon1").Tag;
             CallMain("NotiryUpdateAnimate");
-            Assert.NotEqual(tag, (int)StartTests.Field<NotifyIcon>(c_main, "notifyIcon1").Tag);
+            Assert.NotEqual(tag, (int)StartTests.Field<NotifyIcon>(Main, "notifyIcon1").Tag);
 
             CallMain("CheckAndShowNotify");
             NotifyForm form = (NotifyForm)FormHelper.FindChildForm(typeof(NotifyForm));

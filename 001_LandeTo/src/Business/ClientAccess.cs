@@ -75,6 +75,11 @@ namespace LandeTo.Business
         }
 
         // 任意线程放入消息
+        public void PutMsg(CollectDataType dataType, object data, int param1 = 0, int param2 = 0)
+        {
+            PutMsg(new AccessMessage { DataType = dataType, Data = data, Param1 = param1, Param2 = param2 });
+        }
+
         public void PutMsg(AccessMessage msg)
         {
             lock (queue)

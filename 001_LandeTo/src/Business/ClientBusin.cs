@@ -75,16 +75,6 @@ namespace LandeTo.Business
             set { manager = value; }
         }
 
-        private void PutMsg(CollectDataType dataType, object data, int param1, int param2)
-        {
-            AccessMessage msg = new AccessMessage();
-            msg.DataType = dataType;
-            msg.Data = data;
-            msg.Param1 = param1;
-            msg.Param2 = param2;
-            manager.Access.PutMsg(msg);
-        }
-
         // 启动无线数传模块
         public bool Initialize()
         {
@@ -118,8 +108,8 @@ namespace LandeTo.Business
         // 上线后获取新的通知和聊天
         public void OnConnected(int nIndex)
         {
-            PutMsg(CollectDataType.cdtNotifyInfo, null, 0, 0);
-            PutMsg(CollectDataType.cdtChatInfo, null, 0, 0);
+            manager.Access.PutMsg(CollectDataType.cdtNotifyInfo, null);
+            manager.Access.PutMsg(CollectDataType.cdtChatInfo, null);
             if (OnConnectedEvent != null)
                 OnConnectedEvent(nIndex);
         }
@@ -140,11 +130,11 @@ namespace LandeTo.Business
             }
             else if (commands.TryGetValue((BusinCommand)nMsg, out dataType))
             {
-                PutMsg(dataType, nDataLen > 0 ? data : null, nDataLen, nUserID);
+                manager.Access.PutMsg(dataType, nDataLen > 0 ? data : null, nDataLen, nUserID);
             }
             else if (confirms.TryGetValue((BusinCommand)nMsg, out dataType) && nDataLen >= 4)
             {
-                PutMsg(dataType, BitConverter.ToInt32(data, 0), 0, 0);
+                manager.Access.PutMsg(dataType, BitConverter.ToInt32(data, 0));
             }
             else
             {
@@ -156,7 +146,7 @@ namespace LandeTo.Business
         public void OnRecvFile(int nIndex, int nMsg, string strFileName, int nUserID)
         {
             if (nMsg == (int)BusinCommand.cmdCheckUpgrade)
-                PutMsg(CollectDataType.cdtExecUpgrade, strFileName, 0, 0);
+                manager.Access.PutMsg(CollectDataType.cdtExecUpgrade, strFileName);
             else if (OnRecvFileEvent != null)
                 OnRecvFileEvent(nIndex, nMsg, strFileName, nUserID);
         }
@@ -167,7 +157,7 @@ namespace LandeTo.Business
             ChatInfo ci = NewChat(1, manager.Config.Data.Options.strFtpUploadUrl + Path.GetFileName(strFileName), nUserID);
             byte[] data = CommonFunc.StructToBytes(ci);
             manager.Communicate.SendData((int)BusinCommand.cmdChatFile, data, data.Length);
-            PutMsg(CollectDataType.cdtSendChatFile, strFileName, 0, nUserID);
+            manager.Access.PutMsg(CollectDataType.cdtSendChatFile, strFileName, 0, nUserID);
             if (OnSendFileEvent != null)
                 OnSendFileEvent(nIndex, nMsg, strFileName, nUserID);
         }
@@ -186,14 +176,14 @@ namespace LandeTo.Business
 
         public void OnUserList(int nIndex, int nUserCount, MonitorUserInfo[] users)
         {
-            PutMsg(CollectDataType.cdtMonitorUserInfo, users, 0, 0);
+            manager.Access.PutMsg(CollectDataType.cdtMonitorUserInfo, users);
         }
 
         public void OnGetWiFiData(RMWiFi.WiFiDeviceInfo info)
         {
             DeviceWiFiInfo data = new DeviceWiFiInfo();
             data.wifi = info;
-            PutMsg(CollectDataType.cdtWiFiInfo, data, 0, 0);
+            manager.Access.PutMsg(CollectDataType.cdtWiFiInfo, data);
         }
 
         public void OnRemoteOnlineChat(int nUserID, ChatInfo ci)
@@ -236,7 +226,7 @@ namespace LandeTo.Business
             byte[] data = CommonFunc.StructToBytes(NewChat(0, strMsg, nUserID));
             if (manager.Communicate.SendData((int)BusinCommand.cmdChat, data, data.Length) != 0)
                 return false;
-            PutMsg(CollectDataType.cdtSendChat, strMsg, 0, nUserID);
+            manager.Access.PutMsg(CollectDataType.cdtSendChat, strMsg, 0, nUserID);
             return true;
         }
 
@@ -247,7 +237,7 @@ namespace LandeTo.Business
 
         public void GetUserList()
         {
-            PutMsg(CollectDataType.cdtGetUserList, null, 0, 0);
+            manager.Access.PutMsg(CollectDataType.cdtGetUserList, null);
         }
     }
 }

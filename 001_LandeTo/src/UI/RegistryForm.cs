@@ -27,7 +27,6 @@ namespace LandeTo.UI
         private void btnOK_Click(object sender, EventArgs e)
         {
             DeviceInstallInfo info = new DeviceInstallInfo();
-            info.prtInfo = CollectHelper.Instance.ProductInfo;
             info.strPhoneCardNo = tbPhoneCardNo.Text;
             info.strCompanyName = tbCompanyName.Text;
             info.strCompanyAddress = tbCompanyAddress.Text;

@@ -137,10 +137,7 @@ namespace LandeTo.Business.Device
                     Save();
                 }
                 manager.OnCollectNotify(CollectNotifyType.cntRunOptions, value);
-                AccessMessage msg = new AccessMessage();
-                msg.DataType = CollectDataType.cdtUploadRunOptions;
-                msg.Data = value;
-                manager.Access.PutMsg(msg);
+                manager.Access.PutMsg(CollectDataType.cdtUploadRunOptions, value);
             }
         }
 
@@ -215,10 +212,7 @@ namespace LandeTo.Business.Device
                     data.IsRegistered = true;
                     Save();
                 }
-                AccessMessage msg = new AccessMessage();
-                msg.DataType = CollectDataType.cdtInstallInfo;
-                msg.Data = info;
-                manager.Access.PutMsg(msg);
+                manager.Access.PutMsg(CollectDataType.cdtInstallInfo, info);
                 DoTraceLog(string.Format("Device registered: {0}", info.strCompanyName));
                 return true;
             }
