@@ -122,6 +122,7 @@ namespace LandeTo
                     {
                         cmd.CommandText = "insert into T_SampleInfoDetail (SampleNo, TestType, Sampling, DeleteCount, SaveDate) " +
                                                                         "values (@SampleNo, @TestType, @Sampling, @DeleteCount, @SaveDate)";
+                        cmd.Parameters.Clear();
                         cmd.Parameters.AddRange(new SQLiteParameter[] {
                                                                           new SQLiteParameter("@SampleNo", pair.Value.No),
                                                                           new SQLiteParameter("@TestType", pair.Value.TestType),
@@ -133,6 +134,7 @@ namespace LandeTo
                     }
 
                     tran.Commit();
+                    modified = false;
                 }
                 catch (Exception ex)
                 {
@@ -250,11 +252,6 @@ namespace LandeTo
                 }
                 
                 tran.Commit();
-
-                lock (sampleLock)
-                {
-                    modified = false;                    
-                }
             }
             catch (Exception ex)
             {                

@@ -145,15 +145,15 @@ namespace LandeTo
 
             try
             {
-                foreach (var pair in testValues)
-                {
-                    SummaryValue(pair.Value);
-                }
-
-                tran.Commit();
-
                 lock (testLock)
                 {
+                    foreach (var pair in testValues)
+                    {
+                        SummaryValue(pair.Value);
+                    }
+
+                    tran.Commit();
+
                     testValues.Clear();
                     modified = false;
                 }
@@ -196,24 +196,24 @@ namespace LandeTo
             TestData testData;
 
             DateTime saveDate = CommonFunc.Time_tToDateTime(data.nSaveDate);
-            if(testValues.TryGetValue(GetKey(saveDate, data.strReagentName, data.strReagentType), out testData))
-            {
-                testData.Inc(data.nTestCount);
-            }
-            else
-            {
-                testData = new TestData();
-
-                testData.ReagentName = data.strReagentName;
-                testData.ReagentType = data.strReagentType;
-                testData.TestCount = data.nTestCount;
-                testData.SaveDate = CommonFunc.Time_tToDateTime(data.nSaveDate);
-
-                testValues.Add(GetKey(testData.SaveDate, testData.ReagentName, testData.ReagentType), testData);
-            }
-
             lock (testLock)
             {
+                if(testValues.TryGetValue(GetKey(saveDate, data.strReagentName, data.strReagentType), out testData))
+                {
+                    testData.Inc(data.nTestCount);
+                }
+                else
+                {
+                    testData = new TestData();
+
+                    testData.ReagentName = data.strReagentName;
+                    testData.ReagentType = data.strReagentType;
+                    testData.TestCount = data.nTestCount;
+                    testData.SaveDate = CommonFunc.Time_tToDateTime(data.nSaveDate);
+
+                    testValues.Add(GetKey(testData.SaveDate, testData.ReagentName, testData.ReagentType), testData);
+                }
+
                 modified = true;
             }
         }

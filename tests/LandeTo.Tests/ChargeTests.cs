@@ -103,6 +103,14 @@ namespace LandeTo.Tests
             Assert.Equal(1, sample.nSampleCount);
             Assert.Equal(5, f.Server.Next(BusinCommand.cmdTestInfo).As<DeviceTestInfo>().nTestCount);
             WaitFor(() => Count("select count(*) from T_TestInfo where ReagentName = 'T2' and Flag = 1") == 1);
+
+            // Samples that could not be written are written at the next save
+            Scalar("create trigger nosample before insert on T_SampleInfoDetail begin select raise(abort, 'locked'); end");
+            c.AddSample(new CollSampleInfo { strSampleKey = "S4", nTestType = 1, nSaveDate = Now() });
+            c.CltManager.SampleManager.SaveData();
+            Scalar("drop trigger nosample");
+            c.CltManager.SampleManager.SaveData();
+            Assert.Equal(1L, Count("select count(*) from T_SampleInfoDetail where SampleNo = 'S4'"));
         }
     }
 }
