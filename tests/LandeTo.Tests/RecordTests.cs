@@ -47,6 +47,21 @@ namespace LandeTo.Tests
                 Assert.Equal(0L, Count("select count(*) from " + table + " where Flag <> 1"));
             Assert.Equal(1L, Count("select count(*) from T_DeviceVersion"));
             Assert.Equal(1L, Count("select count(*) from T_DeviceLifeSpan"));
+
+            // A mask that could not be stored is not uploaded in place of an older one
+            Scalar("create trigger nomask before insert on T_ChemReagentMask begin select raise(abort, 'locked'); end");
+            try
+            {
+                f.Server.Drain();
+                c.ChemCollectReagentMask(new DeviceChemReagentMaskInfo { nStartPos = 4, nEndPos = 9, nSaveTime = Now() });
+                c.CollectAlarmInfo(new DeviceAlarmInfo { strCode = "E09", nSaveTime = Now() });
+                WaitFor(() => Count("select count(*) from T_Alarm where Code = 'E09' and Flag = 1") == 1);
+            }
+            finally
+            {
+                Scalar("drop trigger nomask");
+            }
+            Assert.DoesNotContain(f.Server.Drain(), p => p.Cmd == (int)BusinCommand.cmdChemUploadReagentMask);
         }
 
         [Fact]

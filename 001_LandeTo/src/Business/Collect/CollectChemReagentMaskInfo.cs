@@ -156,7 +156,8 @@ namespace LandeTo.Business.Collect
                 {
                     if (_Exists((DeviceChemReagentMaskInfo)data, 0, ref nRecID))
                         return false;
-                    _Insert((DeviceChemReagentMaskInfo)data, 0);
+                    if (_Insert((DeviceChemReagentMaskInfo)data, 0) == 0)
+                        return false;
                     nRecID = MaxValue("T_ChemReagentMask", "ID");
                     return true;
                 }
