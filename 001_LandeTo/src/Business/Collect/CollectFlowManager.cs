@@ -48,7 +48,7 @@ namespace LandeTo.Business.Collect
             {
                 Cleanup();
                 string strSQL = String.Format(
-                    "select ID, DataType, DataRecNo from T_Collect where (Flag = 0) or (Flag < {0} and (julianday(datetime()) - julianday(SendDate)) * 86400 >= {1}) order by Flag, ID limit 1",
+                    "select ID, DataType, DataRecNo from T_Collect where (Flag = 0) or (Flag < {0} and (julianday(datetime('now', 'localtime')) - julianday(SendDate)) * 86400 >= {1}) order by Flag, ID limit 1",
                     retryMaxCount, retryInterval);
                 System.Data.SQLite.SQLiteDataReader reader = GetDataReader(strSQL);
                 try
