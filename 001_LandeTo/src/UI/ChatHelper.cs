@@ -214,8 +214,9 @@ namespace LandeTo.UI
         public void AddLine(string text, Color fontColor,
             bool bold, bool italic, bool hyperlink)
         {
-            // The trailing newline is appended and styled together with the line.
-            AddText(string.Format("{0}\n", text), fontColor, bold, italic,hyperlink);
+            // The trailing newline is appended after the line, outside its link.
+            AddText(text, fontColor, bold, italic,hyperlink);
+            AddText("\n", fontColor, bold, italic, false);
         }
 
 

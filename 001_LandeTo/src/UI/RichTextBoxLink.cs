@@ -29,7 +29,7 @@ namespace System.Windows.Forms
             foreach (KeyValuePair<int, int> l in links)
             {
                 if (index >= l.Key && index < l.Key + l.Value)
-                    return Text.Substring(l.Key, l.Value).TrimEnd('\n');
+                    return Text.Substring(l.Key, l.Value);
             }
             return null;
         }
