@@ -242,9 +242,8 @@ namespace LandeTo.UI
 				// Tag is written only after a change, and NotiryUpdateAnimate compares against it
 				// to choose the next frame.
 				notifyIcon1.Tag = (int)iconType;
+				notifyIcon1.Text = string.Format("远程管理系统 - {0}", strTag);
 			}
-
-			notifyIcon1.Text = string.Format("远程管理系统 - {0}", strTag);
 		}
 
 		/// <summary>
@@ -410,10 +409,12 @@ namespace LandeTo.UI
 				Form pwd = FormHelper.FindChildForm(typeof(SettingsPasswordForm));
 				if (pwd == null)
 				{
-					pwd = new SettingsPasswordForm();
-					if (DialogResult.OK != pwd.ShowDialog())
+					using (pwd = new SettingsPasswordForm())
 					{
-						return;
+						if (DialogResult.OK != pwd.ShowDialog())
+						{
+							return;
+						}
 					}
 					form = new SettingsForm();
 				}
@@ -492,7 +493,15 @@ namespace LandeTo.UI
 
 		public void OnStartError()
 		{
-			EnabledControls();
+			if (InvokeRequired)
+			{
+				ClientBusin.OnStartErrorCallback d = new ClientBusin.OnStartErrorCallback(OnStartError);
+				Invoke(d, new object[] {});
+			}
+			else
+			{
+				EnabledControls();
+			}
 		}
 
 		/// <summary>
@@ -500,7 +509,15 @@ namespace LandeTo.UI
 		/// </summary>
 		public void OnStop()
 		{
-			EnabledControls();
+			if (InvokeRequired)
+			{
+				ClientBusin.OnStopCallback d = new ClientBusin.OnStopCallback(OnStop);
+				Invoke(d, new object[] {});
+			}
+			else
+			{
+				EnabledControls();
+			}
 		}
 
 		/// <summary>
