@@ -84,8 +84,6 @@ namespace LandeTo.Business
 
             uploadInterval = 10000;
             collectInterval = 24 * 60 * 60 * 1000;
-
-            access.OnTraceLogEvent += new BaseBusin.OnTraceLog(OnTraceLog);
         }
 
         public ClientCommunicate Communicate { get { return communicate; } }
@@ -252,12 +250,14 @@ namespace LandeTo.Business
                 if (!communicate.Initialize(configData.Options, prtInfo))
                 {
                     OnTraceLog("ClientManager.communicate.Initialize failed.");
+                    access.Close();
                     busin.OnStartError();
                     return false;
                 }
                 if (!busin.Initialize())
                 {
                     OnTraceLog("ClientManager.busin.Initialize failed.");
+                    access.Close();
                     busin.OnStartError();
                     return false;
                 }

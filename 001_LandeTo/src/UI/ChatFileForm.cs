@@ -208,6 +208,7 @@ namespace LandeTo.UI
             if (-1 == index)
             {
                 this.AddFile(fwd, nUserID);
+                this.UpdateFile(this.FindWork(fwd.nSerial), fwd, nUserID);
             }
             else
             {

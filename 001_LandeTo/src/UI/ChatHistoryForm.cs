@@ -259,8 +259,9 @@ namespace LandeTo.UI
         }
         
         /// <summary>
-        /// Queries the stored chats for userID between the two picker values, including their
-        /// time-of-day parts, and replaces the box content with them.
+        /// Queries the stored chats for userID from the first picker's day to the end of the second
+        /// picker's day (DisplayHistoryChats drops their time-of-day parts), and replaces the box
+        /// content with them.
         /// </summary>
         private void DisplayChats()
         {

@@ -73,9 +73,11 @@ namespace LandeTo.Business.Collect
             /// <returns></returns>
             public int ExecSQL(string sql)
             {
-                SQLiteCommand cmd = this.GetCommand();
-                cmd.CommandText = sql;
-                return cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = this.GetCommand())
+                {
+                    cmd.CommandText = sql;
+                    return cmd.ExecuteNonQuery();
+                }
             }
             /// <summary>
             /// 获取工作源
@@ -84,10 +86,13 @@ namespace LandeTo.Business.Collect
             /// <returns></returns>
             public SQLiteDataReader GetDataReader(string sql)
             {
-                SQLiteCommand cmd = this.GetCommand();
-                cmd.CommandText = sql;
-                SQLiteDataReader reader = cmd.ExecuteReader();
-                return reader;
+                // The reader disposes the command when it is closed
+                using (SQLiteCommand cmd = this.GetCommand())
+                {
+                    cmd.CommandText = sql;
+                    SQLiteDataReader reader = cmd.ExecuteReader();
+                    return reader;
+                }
             }
             /// <summary>
             /// 获取最大字段值

@@ -117,8 +117,9 @@ namespace LandeTo.Business.Collect
                 nRecID = MaxValue("T_WiFiInfo", "ID");
                 return true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                WriteLog(e.Message);
                 return false;
             }
         }

@@ -16,6 +16,7 @@ namespace Upgrader.Classes
             {
                 RegistryKey software = Registry.CurrentUser;
                 RegistryKey RootItemKey = software.CreateSubKey(@"software\" + ItemName);
+                RootItemKey.Close();
                 return "";
             }
             catch (Exception ee)
@@ -103,10 +104,12 @@ namespace Upgrader.Classes
             {
                 if (string.Equals(tempKeyName, aim_Name, StringComparison.OrdinalIgnoreCase))
                 {
+                    valbebex.Close();
                     software.Close();
                     return true;
                 }
             }
+            valbebex.Close();
             software.Close();
 
             return false;
@@ -129,7 +132,10 @@ namespace Upgrader.Classes
 
             //注册表中写入值
             if (itemKey != null)
+            {
                 itemKey.SetValue(keyName, value);
+                itemKey.Close();
+            }
 
             software.Close();
         }
@@ -190,10 +196,12 @@ namespace Upgrader.Classes
             {
                 if (tempKeyName == skeyName)
                 {
+                    valbebex.Close();
                     software.Close();
                     return true;
                 }
             }
+            valbebex.Close();
             software.Close();
             return false;
         }
