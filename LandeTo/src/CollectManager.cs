@@ -86,7 +86,7 @@ namespace LandeTo
         {
             cltManager.Shutdown();
 
-            frmMain.CafreeIcon();
+            frmMain.FreeIcon();
         }
 
         public void WriteLog(string log)

@@ -59,9 +59,9 @@ namespace LandeTo.Tests
             Publish(notices, "First notice");
             Publish(notices, "Second notice");
             WaitFor(() => Flashing);
-            CallMain("NotiryUpdateAnimate");
+            CallMain("NotifyUpdateAnimate");
             int tag = (int)StartTests.Field<NotifyIcon>(Main, "notifyIcon1").Tag;
-            CallMain("NotiryUpdateAnimate");
+            CallMain("NotifyUpdateAnimate");
             Assert.NotEqual(tag, (int)StartTests.Field<NotifyIcon>(Main, "notifyIcon1").Tag);
 
             CallMain("CheckAndShowNotify");

@@ -41,7 +41,7 @@ namespace LandeTo.UI
 
         #region Events
 
-        private void listView1_SelectedIndexChanged(object sender, EventArgs e)
+        private void lvUserList_SelectedIndexChanged(object sender, EventArgs e)
         {
 
         }
@@ -101,7 +101,7 @@ namespace LandeTo.UI
             this.lvUserList.Size = new System.Drawing.Size(286, 363);
             this.lvUserList.TabIndex = 0;
             this.lvUserList.UseCompatibleStateImageBehavior = false;
-            this.lvUserList.SelectedIndexChanged += new System.EventHandler(this.listView1_SelectedIndexChanged);
+            this.lvUserList.SelectedIndexChanged += new System.EventHandler(this.lvUserList_SelectedIndexChanged);
             this.lvUserList.DoubleClick += new EventHandler(this.lvUserList_DoubleClick);
             // 
             // contextMenuStrip1

@@ -35,8 +35,8 @@ namespace LandeTo.UI
             this.mmiSettings = new System.Windows.Forms.ToolStripMenuItem();
             this.mmiChat = new System.Windows.Forms.ToolStripMenuItem();
             this.mmiSysNotify = new System.Windows.Forms.ToolStripMenuItem();
-            this.ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.ToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.mmiState = new System.Windows.Forms.ToolStripMenuItem();
+            this.mmiErrorTest = new System.Windows.Forms.ToolStripMenuItem();
             this.数据库操作错误ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.程序执行错误ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.数据上传错误ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -53,8 +53,8 @@ namespace LandeTo.UI
             this.mmiSettings,
             this.mmiChat,
             this.mmiSysNotify,
-            this.ToolStripMenuItem,
-            this.ToolStripMenuItem1});
+            this.mmiState,
+            this.mmiErrorTest});
             this.ContextMenuStrip1.Name = "ContextMenuStrip1";
             this.ContextMenuStrip1.Size = new System.Drawing.Size(153, 180);
             this.ContextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuStrip1_Opening);
@@ -99,23 +99,23 @@ namespace LandeTo.UI
             this.mmiSysNotify.Visible = false;
             this.mmiSysNotify.Click += new System.EventHandler(this.mmiSysNotify_Click);
             // 
-            // ToolStripMenuItem
+            // mmiState
             // 
-            this.ToolStripMenuItem.Name = "ToolStripMenuItem";
-            this.ToolStripMenuItem.Size = new System.Drawing.Size(152, 22);
-            this.ToolStripMenuItem.Text = "设备状态";
-            this.ToolStripMenuItem.Click += new System.EventHandler(this.ToolStripMenuItem_Click);
+            this.mmiState.Name = "mmiState";
+            this.mmiState.Size = new System.Drawing.Size(152, 22);
+            this.mmiState.Text = "设备状态";
+            this.mmiState.Click += new System.EventHandler(this.mmiState_Click);
             // 
-            // ToolStripMenuItem1
+            // mmiErrorTest
             // 
-            this.ToolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.mmiErrorTest.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.数据库操作错误ToolStripMenuItem,
             this.程序执行错误ToolStripMenuItem,
             this.数据上传错误ToolStripMenuItem});
-            this.ToolStripMenuItem1.Name = "ToolStripMenuItem1";
-            this.ToolStripMenuItem1.Size = new System.Drawing.Size(152, 22);
-            this.ToolStripMenuItem1.Text = "错误测试";
-            this.ToolStripMenuItem1.Visible = false;
+            this.mmiErrorTest.Name = "mmiErrorTest";
+            this.mmiErrorTest.Size = new System.Drawing.Size(152, 22);
+            this.mmiErrorTest.Text = "错误测试";
+            this.mmiErrorTest.Visible = false;
             // 
             // 数据库操作错误ToolStripMenuItem
             // 
@@ -173,8 +173,8 @@ namespace LandeTo.UI
 		private System.Windows.Forms.ToolStripMenuItem mmiChat;
 		private System.Windows.Forms.Timer tmSysTray;
 		private System.Windows.Forms.ToolStripMenuItem mmiSysNotify;
-		private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItem;
-		private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItem1;
+		private System.Windows.Forms.ToolStripMenuItem mmiState;
+		private System.Windows.Forms.ToolStripMenuItem mmiErrorTest;
 		private System.Windows.Forms.ToolStripMenuItem 数据库操作错误ToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem 程序执行错误ToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem 数据上传错误ToolStripMenuItem;

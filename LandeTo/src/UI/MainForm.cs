@@ -101,14 +101,14 @@ namespace LandeTo.UI
 		
 		private void tmSysTray_Tick(object sender, EventArgs e)
 		{
-			NotiryUpdateAnimate();
+			NotifyUpdateAnimate();
 		}
 
 		private void Init()
 		{
 			// Setting the unknown icon first gives notifyIcon1.Tag a value before any timer tick
 			// or event handler unboxes it as an int.
-			SetNotiryIcon(NotifyIconType.nicoUnknown);
+			SetNotifyIcon(NotifyIconType.nicoUnknown);
 
 			// OnStart
 			CollectHelper.Instance.CltManager.Busin.OnStartEvent +=
@@ -192,7 +192,7 @@ namespace LandeTo.UI
 			notifyIcon1.ShowBalloonTip(nTimeout);
 		}
 
-		private void SetNotiryIcon(NotifyIconType iconType)
+		private void SetNotifyIcon(NotifyIconType iconType)
 		{
 			string strTag = "";
 
@@ -210,7 +210,7 @@ namespace LandeTo.UI
 				case NotifyIconType.nicoNormal:
 					notifyIcon1.Icon = Resources.Resource1.SysTray_Nor;
 					strTag = "已连接";
-					// Connection states record themselves as the fallback, so NotiryStopAnimate
+					// Connection states record themselves as the fallback, so NotifyStopAnimate
 					// returns to the latest status rather than to the one shown when flashing
 					// began.
 					lastNotifyIconType = iconType;
@@ -239,7 +239,7 @@ namespace LandeTo.UI
 					break;
 				}
 
-				// Tag is written only after a change, and NotiryUpdateAnimate compares against it
+				// Tag is written only after a change, and NotifyUpdateAnimate compares against it
 				// to choose the next frame.
 				notifyIcon1.Tag = (int)iconType;
 				notifyIcon1.Text = string.Format("远程管理系统 - {0}", strTag);
@@ -251,7 +251,7 @@ namespace LandeTo.UI
 		/// nicoMsgSplash, and any other type switches to nicoMsg. Example: from Tag nicoNormal the
 		/// frames go nicoMsg, then nicoMsgSplash, then nicoMsg again.
 		/// </summary>
-		private void NotiryUpdateAnimate()
+		private void NotifyUpdateAnimate()
 		{
 			if (animateActive == false)
 			{
@@ -260,15 +260,15 @@ namespace LandeTo.UI
 
 			if ((int)notifyIcon1.Tag == (int)NotifyIconType.nicoMsg)
 			{
-				SetNotiryIcon(NotifyIconType.nicoMsgSplash);
+				SetNotifyIcon(NotifyIconType.nicoMsgSplash);
 			}
 			else
 			{
-				SetNotiryIcon(NotifyIconType.nicoMsg);
+				SetNotifyIcon(NotifyIconType.nicoMsg);
 			}
 		}
 
-		private void NotiryStartAnimate()
+		private void NotifyStartAnimate()
 		{
 			if (animateActive)
 			{
@@ -280,7 +280,7 @@ namespace LandeTo.UI
 			animateActive = true;
 		}
 
-		private void NotiryStopAnimate()
+		private void NotifyStopAnimate()
 		{
 			if (animateActive == false)
 			{
@@ -290,7 +290,7 @@ namespace LandeTo.UI
 			// The flag is cleared before restoring, so a later tick leaves the restored status
 			// icon alone.
 			animateActive = false;
-			SetNotiryIcon(lastNotifyIconType);
+			SetNotifyIcon(lastNotifyIconType);
 		}
 
 		private bool ExistsNonReadNotifys()
@@ -328,7 +328,7 @@ namespace LandeTo.UI
 				ShowNotifyForm();
 				if (ExistsNonReadChats() == false)
 				{
-					NotiryStopAnimate();
+					NotifyStopAnimate();
 				}
 			}
 			else
@@ -350,7 +350,7 @@ namespace LandeTo.UI
 					}
 				}
 
-				NotiryStopAnimate();
+				NotifyStopAnimate();
 			}
 		}
 
@@ -534,9 +534,9 @@ namespace LandeTo.UI
 			else
 			{
 				EnabledControls();
-				// SetNotiryIcon also updates lastNotifyIconType here. If flashing is active, the
+				// SetNotifyIcon also updates lastNotifyIconType here. If flashing is active, the
 				// next tick replaces this icon, and stopping later restores this new status.
-				SetNotiryIcon(NotifyIconType.nicoNormal);
+				SetNotifyIcon(NotifyIconType.nicoNormal);
 			}
 		}
 
@@ -554,7 +554,7 @@ namespace LandeTo.UI
 			else
 			{
 				EnabledControls();
-				SetNotiryIcon(NotifyIconType.nicoError);
+				SetNotifyIcon(NotifyIconType.nicoError);
 			}
 		}
 		
@@ -601,7 +601,7 @@ namespace LandeTo.UI
 				}
 				else
 				{
-					NotiryStartAnimate();
+					NotifyStartAnimate();
 				}
 			}
 		}
@@ -629,7 +629,7 @@ namespace LandeTo.UI
 				}
 				else
 				{
-					NotiryStartAnimate();
+					NotifyStartAnimate();
 				}
 			}
 		}
@@ -655,7 +655,7 @@ namespace LandeTo.UI
 				}
 				else
 				{
-					NotiryStartAnimate();
+					NotifyStartAnimate();
 				}
 			}
 		}
@@ -683,7 +683,7 @@ namespace LandeTo.UI
 				}
 				else
 				{
-					NotiryStartAnimate();
+					NotifyStartAnimate();
 				}
 			}
 		}
@@ -711,7 +711,7 @@ namespace LandeTo.UI
 				}
 				else
 				{
-					NotiryStartAnimate();
+					NotifyStartAnimate();
 				}
 			}
 		}
@@ -790,25 +790,25 @@ namespace LandeTo.UI
 			// unregistered icon.
 			if (CollectHelper.Instance.Connected)
 			{
-				SetNotiryIcon(NotifyIconType.nicoNormal);
+				SetNotifyIcon(NotifyIconType.nicoNormal);
 			}
 			else if (CollectHelper.Instance.Active)
 			{
-				SetNotiryIcon(NotifyIconType.nicoError);
+				SetNotifyIcon(NotifyIconType.nicoError);
 			}
 			else if (CollectHelper.Instance.Registered)
 			{
-				SetNotiryIcon(NotifyIconType.nicoError);
+				SetNotifyIcon(NotifyIconType.nicoError);
 			}
 			else
 			{
-				SetNotiryIcon(NotifyIconType.nicoUnreg);
+				SetNotifyIcon(NotifyIconType.nicoUnreg);
 			}
 		}
 
-		public void CafreeIcon()
+		public void FreeIcon()
 		{
-			// Tag is left as it was, so a later SetNotiryIcon call for the same type does not
+			// Tag is left as it was, so a later SetNotifyIcon call for the same type does not
 			// assign an image again.
 			notifyIcon1.Icon = null;
 		}
@@ -818,7 +818,7 @@ namespace LandeTo.UI
 
 		}
 
-		private void ToolStripMenuItem_Click(object sender, EventArgs e)
+		private void mmiState_Click(object sender, EventArgs e)
 		{
 			ShowStateForm();
 		}
