@@ -117,11 +117,11 @@ namespace LandeTo.Business
 
             OnTraceLog("AccessThreadCallback Start......");
 
-            int tick1 = Environment.TickCount;
-            int tick2 = Environment.TickCount;
-            int tick3 = Environment.TickCount;
+            int uploadTick = Environment.TickCount;
+            int collectTick = Environment.TickCount;
+            int sampleTick = Environment.TickCount;
             int tick4 = Environment.TickCount;
-			int tick5 = Environment.TickCount;
+			int testTick = Environment.TickCount;
 
             if (!manager.Access.Initialize())
             {
@@ -153,30 +153,30 @@ namespace LandeTo.Business
             {
                 manager.Access.DoWait();
 
-                if (Environment.TickCount - tick1 > uploadInterval)
+                if (Environment.TickCount - uploadTick > uploadInterval)
                 {
                     manager.Access.UploadData(); // 运行一次上传数据
-                    tick1 = Environment.TickCount;
+                    uploadTick = Environment.TickCount;
                 }
-                if (Environment.TickCount - tick2 > collectInterval)
+                if (Environment.TickCount - collectTick > collectInterval)
                 {
                     manager.Access.CollectData(); // 运行一次采集数据
-                    tick2 = Environment.TickCount;
+                    collectTick = Environment.TickCount;
                 }
                 if (Environment.TickCount - tick4 > 60 * 1000)
                 {
                     manager.Reg.CheckAndUpdateRunData(Environment.TickCount - tick4);
                     tick4 = Environment.TickCount;
                 }
-                if (Environment.TickCount - tick3 > 60 * 1000)
+                if (Environment.TickCount - sampleTick > 60 * 1000)
                 {
                     manager.SampleManager.SaveData();
-                    tick3 = Environment.TickCount;
+                    sampleTick = Environment.TickCount;
                 }
-                if (Environment.TickCount - tick5 > 60 * 1000)
+                if (Environment.TickCount - testTick > 60 * 1000)
                 {
                     manager.TestManager.SaveData();
-                    tick5 = Environment.TickCount;
+                    testTick = Environment.TickCount;
                 }
                 Thread.Sleep(10);
             }
@@ -263,7 +263,7 @@ namespace LandeTo.Business
                 }
 
                 isActive = true;
-                myAccessData(); // 启动一个线程采集数据
+                StartAccessThread(); // 启动一个线程采集数据
             }
             catch (Exception e)
             {
@@ -274,7 +274,7 @@ namespace LandeTo.Business
         }
 
 
-        public void myAccessData()
+        public void StartAccessThread()
         {
             accessThread = new Thread(AccessThreadCallback);
             accessThread.IsBackground = true;
