@@ -44,8 +44,8 @@ namespace LandeTo.UI
                 item.ImageIndex = 1;
             }
             item.SubItems.Add(string.Format("{0:00000}", fwd.nSerial));
-            double num = (((float) fwd.nWorkCount) / ((float) fwd.nWorkCountMax)) * 100f;
-            item.SubItems.Add(string.Format("{0:00.}%", num));
+            double percent = (float) fwd.nWorkCount / fwd.nWorkCountMax * 100f;
+            item.SubItems.Add(string.Format("{0:00.}%", percent));
             item.SubItems.Add(fwd.strPath);
             collection.Add(item);
             this.lvFileList.AppendListViewItem(collection);
@@ -71,8 +71,7 @@ namespace LandeTo.UI
         {
             for (int i = 0; i < this.lvFileList.CurrentCacheItems.Count; i++)
             {
-                int num2 = Convert.ToInt32(this.lvFileList.GetListItemValue(i, "Serial"));
-                if (nSerial == num2)
+                if (nSerial == Convert.ToInt32(this.lvFileList.GetListItemValue(i, "Serial")))
                 {
                     return i;
                 }
@@ -99,7 +98,7 @@ namespace LandeTo.UI
             this.lvFileList.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.lvFileList.Location = new System.Drawing.Point(12, 12);
             this.lvFileList.Name = "lvFileList";
-            this.lvFileList.Size = new System.Drawing.Size(0x1db, 0x109);
+            this.lvFileList.Size = new System.Drawing.Size(475, 265);
             this.lvFileList.SmallImageList = this.imageList1;
             this.lvFileList.TabIndex = 0;
             this.lvFileList.UseCompatibleStateImageBehavior = false;
@@ -111,7 +110,7 @@ namespace LandeTo.UI
             this.imageList1.Images.SetKeyName(2, "Chat_Download.gif");
             base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 12f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new System.Drawing.Size(0x1f7, 0x120);
+            base.ClientSize = new System.Drawing.Size(503, 288);
             base.Controls.Add(this.lvFileList);
             base.MaximizeBox = true;
             base.MinimizeBox = true;
@@ -187,8 +186,8 @@ namespace LandeTo.UI
 
         private void UpdateFile(int nIndex, FileWorkData fwd, int nUserID)
         {
-            double num = (((float) fwd.nWorkCount) / ((float) fwd.nWorkCountMax)) * 100f;
-            this.lvFileList.SetListItemValue(nIndex, "Work", string.Format("{0:00.}%", num));
+            double percent = (float) fwd.nWorkCount / fwd.nWorkCountMax * 100f;
+            this.lvFileList.SetListItemValue(nIndex, "Work", string.Format("{0:00.}%", percent));
             this.lvFileList.Refresh();
             FileWorkStatus workStatus = (FileWorkStatus) fwd.WorkStatus;
             if (((FileWorkStatus.fwsWorkEnd == workStatus) || (FileWorkStatus.fwsWorkAbort == workStatus)) || (FileWorkStatus.fwsWorkFailed == workStatus))
