@@ -119,7 +119,7 @@ namespace LandeTo.UI
                     CollectHelper.Instance.ProductInfo.strDeviceID,
                     param);
 
-                CollectHelper.Instance.CltManager.Communicate.DownloadFile(17, ftpFileName, param,
+                CollectHelper.Instance.CltManager.Communicate.DownloadFile((int)BusinCommand.cmdChatFile, ftpFileName, param,
                                                                     userID);
             }
             else
@@ -274,7 +274,7 @@ namespace LandeTo.UI
         /// </summary>
         public void AddSendMsg(int nMsgType, string strMsg, DateTime time)
         {
-            AddMsg(2, nMsgType, deviceID, strMsg, time);
+            AddMsg((int)MessageDirect.msgdtToMonitor, nMsgType, deviceID, strMsg, time);
         }
 
         /// <summary>
@@ -287,7 +287,7 @@ namespace LandeTo.UI
 
         public void AddRecvMsg(int nMsgType, string strMsg, DateTime time)
         {
-            AddMsg(1, nMsgType, userName, strMsg, time);
+            AddMsg((int)MessageDirect.msgdtToClient, nMsgType, userName, strMsg, time);
         }
         public void AddRecvMsg(int nMsgType, string strMsg)
         {

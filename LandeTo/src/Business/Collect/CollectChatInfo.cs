@@ -174,7 +174,7 @@ namespace LandeTo.Business.Collect
             {
                 ChatInfo data = new ChatInfo();
                 data.nSerial = 0;
-                data.nDirect = 2;   //客户端发送
+                data.nDirect = (int)MessageDirect.msgdtToMonitor;   //客户端发送
                 data.nDataType = 0;
                 data.nUserID = nUserID;
                 data.strMsg = strMsg;
@@ -186,7 +186,7 @@ namespace LandeTo.Business.Collect
             {
                 ChatInfo data = new ChatInfo();
                 data.nSerial = 0;
-                data.nDirect = 2;   //客户端发送
+                data.nDirect = (int)MessageDirect.msgdtToMonitor;   //客户端发送
                 data.nDataType = 1;
                 data.nUserID = nUserID;
                 data.strMsg = strFileName;
@@ -199,13 +199,13 @@ namespace LandeTo.Business.Collect
                 switch (msg.DataType)
                 {
                     case CollectDataType.cdtOnlineChat:
-                        SaveOnlineChatInfo(msg.Data, (int)msg.Param2);
+                        SaveOnlineChatInfo(msg.Data, msg.Param2);
                         break;
                     case CollectDataType.cdtChatInfo:
                         BeginDownloadChatInfo(msg.Data);
                         break;
                     case CollectDataType.cdtDownloadChatInfo:
-                        if ((int)msg.Param1 != 0)
+                        if (msg.Param1 != 0)
                         {
                             if (!DownloadChatInfo(msg.Data))
                             {
@@ -218,10 +218,10 @@ namespace LandeTo.Business.Collect
                         }
                         break;
                     case CollectDataType.cdtSendChat:
-                        SaveSendChat((string)msg.Data, (int)msg.Param2);
+                        SaveSendChat((string)msg.Data, msg.Param2);
                         break;
                     case CollectDataType.cdtSendChatFile:
-                        SaveSendChatFile((string)msg.Data, (int)msg.Param2);
+                        SaveSendChatFile((string)msg.Data, msg.Param2);
                         break;
                 }
             }
