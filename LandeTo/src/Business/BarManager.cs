@@ -380,8 +380,6 @@ namespace LandeTo.Business
             {
                 return BarcodeReturnResult.brrAlreadyRevoke;
             }
-            SQLiteCommand cmd = this.GetCommand();
-
             lock (barcodeLock)
             {
                 if (!barcodeValues.TryGetValue(barcode, out barcodeData))
@@ -411,7 +409,6 @@ namespace LandeTo.Business
         public BarcodeReturnResult RevokeBarcode(DeviceBarcodeInfo data)
         {
             BarcodeData barcodeData = null;
-            SQLiteCommand cmd = this.GetCommand();
             float consumeVolume = 0;
             lock (barcodeLock)
             {

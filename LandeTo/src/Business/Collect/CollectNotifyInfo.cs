@@ -133,7 +133,7 @@ namespace LandeTo.Business.Collect
             DownloadNotifyInfo down = new DownloadNotifyInfo();
             down.nSerial = GetLastNotifySerial();   //--最后一个通知消息的序列号
             down.nLanguage = CultureInfo.InstalledUICulture.LCID;   //获取本台分析仪当前语言
-            byte[] reqBytes = CommonFunc.StructToBytes((Object)down);
+            byte[] reqBytes = CommonFunc.StructToBytes(down);
             CollectHelper.Instance.CltManager.Communicate.SendData((int)BusinCommand.cmdDownloadNotify, reqBytes, reqBytes.Length);
         }
 

@@ -168,7 +168,7 @@ namespace LandeTo.Business.Collect
                 else
                 {
                     _Insert((DeviceReagentConsumeInfo)(data));
-                    nRecID = (int)MaxValue("T_ReagentConsume", "ID");
+                    nRecID = MaxValue("T_ReagentConsume", "ID");
                 }
             }
             catch (Exception ex)

@@ -126,7 +126,7 @@ namespace LandeTo.Business.Collect
         protected override bool DoInsert(Object data, ref int nRecID)
         {
             _Insert((DeviceRunOptions)(data));
-            nRecID = (int)MaxValue("T_RunOptions", "ID");
+            nRecID = MaxValue("T_RunOptions", "ID");
             return true;
         }
 

@@ -130,7 +130,7 @@ namespace LandeTo.Business.Collect
                 UpdateUI.UpdInterface upd_Service = new UpdateUI.UpdInterface();
 
                 // Execute upgrade performing
-                int result = upd_Service.SetUpgradePackageInfor(upgradeData.dui.strVersion, upgradeData.strLocalFile, (int)upgradeData.dui.nMode);
+                int result = upd_Service.SetUpgradePackageInfor(upgradeData.dui.strVersion, upgradeData.strLocalFile, upgradeData.dui.nMode);
                 if (0 != result)
                 {
                     CollectHelper.Instance.WriteLog("Execute upgrade failed.");
