@@ -196,7 +196,7 @@ namespace LandeTo
 
         private Dictionary<string, SampleData> GetSummaryValues()
         {
-            Dictionary<string, SampleData> sumarries = new Dictionary<string, SampleData>();
+            Dictionary<string, SampleData> summaries = new Dictionary<string, SampleData>();
 
             lock (sampleLock)
             {
@@ -217,7 +217,7 @@ namespace LandeTo
                         count += pair.Value.DeleteCount;
                     }
                     
-                    if (sumarries.TryGetValue(key, out sum))
+                    if (summaries.TryGetValue(key, out sum))
                     {
                         sum.DeleteCount += count;                        
                     }
@@ -227,23 +227,23 @@ namespace LandeTo
                         sum.TestType = pair.Value.TestType;
                         sum.SaveDate = pair.Value.SaveDate;
                         sum.DeleteCount = count;
-                        sumarries.Add(key, sum);
+                        summaries.Add(key, sum);
                     }
                 }
             }
 
-            return sumarries;
+            return summaries;
         }
 
         private void SummaryValues()
         {
-            Dictionary<string, SampleData> sumarries = GetSummaryValues();
+            Dictionary<string, SampleData> summaries = GetSummaryValues();
             
             SQLiteTransaction tran = connection.BeginTransaction();
 
             try
             {
-                foreach (var pair in sumarries)
+                foreach (var pair in summaries)
                 {
                     if (pair.Value.DeleteCount > 0)
                     {

@@ -20,37 +20,37 @@ namespace UpdateUI
         public int SetUpgradePackageVersion(string versionStr)
         {
 
-            string result1 = "";
+            string registryVersionStr = "";
 
             //如果发现参数为空，则函数默认可兼容老的程序版本
             if (versionStr == "")
                 return 0;
 
-            Version TempVersion2 = new Version(versionStr);
+            Version packageVersion = new Version(versionStr);
 
             //根据记录的版本号，判断处理是否需要下载升级程序
 
-            RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Version", ref result1);
-            if (result1 == "")
+            RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Version", ref registryVersionStr);
+            if (registryVersionStr == "")
             {
                 //给result赋初始值
-                result1 = LOCAL_UPGRADER_VERSION;
+                registryVersionStr = LOCAL_UPGRADER_VERSION;
 
                 //创建升级项
                 RegistryHelper.CreateRegistryItem("valbebex\\Upgrader");
 
                 //创建默认升级项
-                RegistryHelper.WriteKeyValue("valbebex\\Upgrader", "Version", result1);
+                RegistryHelper.WriteKeyValue("valbebex\\Upgrader", "Version", registryVersionStr);
                 RegistryHelper.WriteKeyValue("valbebex\\Upgrader", "Downloaded", "0");
                 RegistryHelper.WriteKeyValue("valbebex\\Upgrader", "Power", "0");
 
 
             }
 
-            Version TempVersion1 = new Version(result1);
+            Version registryVersion = new Version(registryVersionStr);
 
             //比较注册表中的版本号和当前的版本号
-            int result = TempVersion1.CompareTo(TempVersion2);
+            int result = registryVersion.CompareTo(packageVersion);
             if (result < 0)
             {
                 return 1;   //注册表中的版本号小于当前版本号
@@ -103,12 +103,10 @@ namespace UpdateUI
         {
             try
             {
-                string result1 = "";
-
-                result1 = RegistryHelper.CreateRegistryItem("valbebex\\Upgrader");
-                if (!string.IsNullOrEmpty(result1))
+                string errorMessage = RegistryHelper.CreateRegistryItem("valbebex\\Upgrader");
+                if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    MessageBox.Show("在注册表中创建 valbebex\\Upgrader 时，发生错误，错误信息是：" + result1, "联机软件不能升级", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    MessageBox.Show("在注册表中创建 valbebex\\Upgrader 时，发生错误，错误信息是：" + errorMessage, "联机软件不能升级", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     return 1;
                 }
                 RegistryHelper.WriteKeyValue("valbebex\\Upgrader", "Version", versionStr);
@@ -149,7 +147,7 @@ namespace UpdateUI
             //读取是否已经升级过一次的数值
             string result_Upgrade = "";
             //读取用户是否选择升级的数值
-            string result_sp = "";
+            string result_Power = "";
 
             RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Upgraded", ref result_Upgrade);
             int iUpgrade = 0;
@@ -163,13 +161,13 @@ namespace UpdateUI
                 //没有发现当前用户是否已经升级过一遍，不允许更新
                 return false;
             }
-            RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Power", ref result_sp);
-            int iSp = -1;
+            RegistryHelper.ReadKeyValue("valbebex\\Upgrader", "Power", ref result_Power);
+            int iPower = -1;
 
-            if (int.TryParse(result_sp, out iSp))
+            if (int.TryParse(result_Power, out iPower))
             {
                 //如果没有准备升级，则弹出友情对话框提示用户升级
-                if (iSp == 0)
+                if (iPower == 0)
                 {
                     DialogResult dlgResult = MessageBox.Show("系统发现联机软件的最新版本，是否升级？升级时可能需要退出联机软件。", "发现最新版本", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                     //如果选择了“是”则升级，否则不升级
@@ -184,7 +182,7 @@ namespace UpdateUI
                     }
 
                 }
-                else if (iSp == 1)
+                else if (iPower == 1)
                 {
                     return true;
                 }

@@ -98,7 +98,7 @@ namespace LandeTo.Business.Collect
             ExecSQL(sql);
         }
 
-        #region BaseCollect infterface
+        #region BaseCollect interface
         protected override CollectDataType GetDataType()
         {
             return CollectDataType.cdtDeviceVersion;

@@ -64,7 +64,7 @@ namespace LandeTo.Business.Collect
             ExecSQL(sql);
         }
 
-        #region BaseCollect infterface
+        #region BaseCollect interface
         protected override CollectDataType GetDataType()
         {
             return CollectDataType.cdtEasyAlarmInfo;

@@ -62,7 +62,7 @@ namespace LandeTo.Business.Collect
             ExecSQL(sql);
         }
 
-        #region BaseCollect infterface
+        #region BaseCollect interface
         protected override CollectDataType GetDataType()
         {
             return CollectDataType.cdtLogInfo;

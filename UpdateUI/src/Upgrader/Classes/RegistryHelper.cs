@@ -153,20 +153,20 @@ namespace Upgrader.Classes
             RegistryKey software = Registry.CurrentUser;
 
             //以只读方式打开键，准备读取(false)
-            RegistryKey dururaka = software.OpenSubKey(@"software\" + ItemName);
-            if (dururaka == null)
+            RegistryKey itemKey = software.OpenSubKey(@"software\" + ItemName);
+            if (itemKey == null)
             {
                 TempValue = "";
             }
             else
             {
-                object result = dururaka.GetValue(keyName);
+                object result = itemKey.GetValue(keyName);
                 if (result == null)
                     TempValue = "";
                 else
                     TempValue = result.ToString();
 
-                dururaka.Close();
+                itemKey.Close();
             }
             value = TempValue;
 
