@@ -282,8 +282,8 @@ namespace LandeTo.Business.Collect
             }
             public List<ChatData> DisplayHistoryChats(int nUserID, DateTime beginDate, DateTime endDate)
             {
-                DateTime d1 = new DateTime(beginDate.Year, beginDate.Month, beginDate.Day, 0, 0, 0);
-                DateTime d2 = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59);
+                DateTime bDate = new DateTime(beginDate.Year, beginDate.Month, beginDate.Day, 0, 0, 0);
+                DateTime eDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59);
                 lock (chatLock)
                 {
                     SQLiteConnection conn = CollectHelper.Instance.CltManager.Access.GetConnection();
@@ -296,8 +296,8 @@ namespace LandeTo.Business.Collect
                         cmd.CommandText = strSQL;
                         cmd.Parameters.AddRange(new SQLiteParameter[] {
                         new SQLiteParameter("@UserID", nUserID),
-                        new SQLiteParameter("@BeginDate", d1),
-                        new SQLiteParameter("@EndDate", d2)});
+                        new SQLiteParameter("@BeginDate", bDate),
+                        new SQLiteParameter("@EndDate", eDate)});
                         List<ChatData> chatList = this.DisplayChats(cmd);
                         if (chatList.Count > 0)
                         {
@@ -307,8 +307,8 @@ namespace LandeTo.Business.Collect
                             cmd.CommandText = strSQL;
                             cmd.Parameters.AddRange(new SQLiteParameter[] {
                                 new SQLiteParameter("@UserID", nUserID),
-                                new SQLiteParameter("@BeginDate", d1),
-                                new SQLiteParameter("@EndDate", d2)});
+                                new SQLiteParameter("@BeginDate", bDate),
+                                new SQLiteParameter("@EndDate", eDate)});
                             cmd.ExecuteNonQuery();
                         }
                         return chatList;
